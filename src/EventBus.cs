@@ -37,12 +37,12 @@ namespace com.torvinex.eventbus
         public void AddOneShotListener<T>(Action<T> listener) where T:struct
         {
             // Assigned null first so the lambda can capture its own variable and unsubscribe
-            // itself after the first call.
+            // itself on the first call, before the listener runs.
             Action<T> autoRemovingListener = null;
             autoRemovingListener = (T t) =>
             {
-                listener(t);
                 RemoveListener(autoRemovingListener);
+                listener(t);
             };
             AddListener(autoRemovingListener);
         }

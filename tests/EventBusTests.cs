@@ -52,6 +52,11 @@ namespace com.torvinex.eventbus.Tests
             bus.Fire(new Hit());
 
             Assert.Equal(new[] { "once" }, log);
+
+            bus.AddOneShotListener<Heal>(h => { log.Add("throws"); throw new InvalidOperationException(); });
+            Assert.Throws<InvalidOperationException>(() => bus.Fire(new Heal()));
+            bus.Fire(new Heal());
+            Assert.Equal(new[] { "once", "throws" }, log);
         }
 
         [Fact]
